@@ -1,0 +1,106 @@
+using System;
+using Autodesk.Internal.InfoCenter;
+using Autodesk.Windows;
+
+internal partial class Module1
+{
+    internal static unsafe void InfoCenterHost_Release()
+    {
+        // Unlike the other Release methods, this does not null s_infoCenterHost afterwards.
+        InfoCenterHost* host = s_infoCenterHost;
+        if (s_infoCenterHost != null)
+        {
+            InfoCenterHost_Dtor(s_infoCenterHost);
+            delete(host);
+        }
+    }
+
+    internal static unsafe void* InfoCenterHost_DeletingDtor(InfoCenterHost* self, uint flags)
+    {
+        InfoCenterHost_Dtor(self);
+        if ((flags & 1u) != 0u)
+        {
+            delete(self);
+        }
+        return self;
+    }
+
+    internal static unsafe InfoCenterHost* InfoCenterHost_GetInstance()
+    {
+        return s_infoCenterHost;
+    }
+
+    internal static unsafe void InfoCenterHost_Dtor(InfoCenterHost* self)
+    {
+        InfoCenterImp* imp = *(InfoCenterImp**)self;
+        if (imp != null)
+        {
+            InfoCenterImp_Dtor(imp);
+            delete(imp);
+        }
+        *(InfoCenterImp**)self = null;
+    }
+
+    internal static unsafe void* InfoCenterImp_DeletingDtor(InfoCenterImp* self, uint flags)
+    {
+        InfoCenterImp_Dtor(self);
+        if ((flags & 1u) != 0u)
+        {
+            delete(self);
+        }
+        return self;
+    }
+
+    /// <summary>
+    /// No null check on the Imp pointer here, unlike ExecuteAndHideItems.
+    /// </summary>
+    internal static unsafe HWND__* InfoCenterHost_GetHwnd(InfoCenterHost* self)
+    {
+        return InfoCenterImp_GetHwnd(*(InfoCenterImp**)self);
+    }
+
+    internal static unsafe void InfoCenterHost_ExecuteAndHideItems(InfoCenterHost* self)
+    {
+        InfoCenterImp* imp = *(InfoCenterImp**)self;
+        if (imp != null)
+        {
+            InfoCenterImp_ExecuteAndHideItems(imp);
+        }
+    }
+
+    internal static void OnRequestAuthorizedURL(object sender, RequestExchangeButtonUrlEventArgs args)
+    {
+        args.FullUrl = "http://apps.exchange.autodesk.com/SCFD/Home/Index";
+    }
+
+    internal static unsafe void InfoCenterImp_Dtor(InfoCenterImp* self)
+    {
+        InfoToolbar infoToolbar = ComponentManager.InfoCenterToolBar;
+        // Removal relies on delegate equality with the static ButtonClickedEvent method, so a new
+        // delegate instance still unsubscribes it.
+        EventHandler<InfoToolbarItemClickedEventArgs> handler = new EventHandler<InfoToolbarItemClickedEventArgs>(ButtonClickedEvent);
+        infoToolbar.InfoToolbarButtonClicked -= handler;
+    }
+
+    internal static unsafe HWND__* InfoCenterImp_GetHwnd(InfoCenterImp* self)
+    {
+        IntPtr handle = ComponentManager.InfoCenterToolBarHost.Handle;
+        return (HWND__*)handle.ToPointer();
+    }
+
+    internal static unsafe void InfoCenterImp_SetItemVisible(InfoCenterImp* self, int index, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool visible)
+    {
+        ((Autodesk.Private.Windows.ToolBars.ToolBarControl)ComponentManager.InfoCenterToolBar).Source.Items[index].IsVisible = visible;
+    }
+
+    internal static unsafe void InfoCenterImp_ExecuteAndHideItems(InfoCenterImp* self)
+    {
+        InfoToolbar infoToolbar = ComponentManager.InfoCenterToolBar;
+        // Runs toolbar item 1 first, then hides items 1 and 0, which assumes the toolbar has at
+        // least two items.
+        RibbonItem item = ((Autodesk.Private.Windows.ToolBars.ToolBarControl)infoToolbar).Source.Items[1];
+        infoToolbar.Execute(item);
+        InfoCenterImp_SetItemVisible(self, 1, false);
+        InfoCenterImp_SetItemVisible(self, 0, false);
+    }
+}
