@@ -1,8 +1,19 @@
 using System;
+using System.Resources;
 using System.Runtime.InteropServices;
+
+using NativeTypes;
 
 internal partial class Module1
 {
+    internal static unsafe AirlookManager* s_airlookManager;
+
+    internal static unsafe AirlookManager* AirlookManager_Create()
+    {
+        s_airlookManager = AirlookManager_Ctor((AirlookManager*)@new((ulong)sizeof(AirlookManager)));
+        return s_airlookManager;
+    }
+
     /// <summary>
     /// Nulls the singleton after deleting it, so calling this twice is harmless.
     /// </summary>
@@ -43,6 +54,34 @@ internal partial class Module1
     internal static unsafe char* AirlookManager_GetName(AirlookManager* self)
     {
         return (char*)self;
+    }
+
+    /// <summary>
+    /// The data folder follows the 1024-character name buffer; the host program sets it.
+    /// </summary>
+    internal static unsafe void AirlookManager_SetDataFolder(AirlookManager* self, char* folder)
+    {
+        CopyToPathBuffer((PathBuffer*)((byte*)self + 2048), folder);
+    }
+
+    internal static unsafe char* AirlookManager_GetDataFolder(AirlookManager* self)
+    {
+        return (char*)((byte*)self + 2048);
+    }
+
+    /// <summary>
+    /// Copies the module's string with the given id into the manager's string buffer, which the
+    /// next call overwrites.
+    /// </summary>
+    internal static unsafe char* AirlookManager_GetString(AirlookManager* self, int id)
+    {
+        NameBuffer* buffer = (NameBuffer*)((byte*)self + 6144);
+        string text = new ResourceManager("AirLook.Strings", typeof(Module1).Assembly).GetString(id.ToString());
+        fixed (char* source = text)
+        {
+            CopyToNameBuffer(buffer, source);
+        }
+        return (char*)buffer;
     }
 
     internal static unsafe AirlookManager* AirlookManager_Ctor(AirlookManager* self)

@@ -82,6 +82,14 @@ internal unsafe partial class Module1
         return self;
     }
 
+    internal static unsafe ApplicationMenuHost* s_applicationMenuHost;
+
+    internal static unsafe ApplicationMenuHost* ApplicationMenuHost_Create()
+    {
+        s_applicationMenuHost = ApplicationMenuHost_Ctor((ApplicationMenuHost*)@new((ulong)sizeof(ApplicationMenuHost)));
+        return s_applicationMenuHost;
+    }
+
     internal static unsafe ApplicationMenuHost* ApplicationMenuHost_GetInstance()
     {
         return s_applicationMenuHost;

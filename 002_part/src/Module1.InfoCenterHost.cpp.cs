@@ -4,15 +4,73 @@ using Autodesk.Windows;
 
 internal partial class Module1
 {
+    internal static unsafe InfoCenterHost* s_infoCenterHost;
+
+    internal static unsafe InfoCenterHost* InfoCenterHost_Create()
+    {
+        s_infoCenterHost = InfoCenterHost_Ctor((InfoCenterHost*)@new((ulong)sizeof(InfoCenterHost)));
+        return s_infoCenterHost;
+    }
+
     internal static unsafe void InfoCenterHost_Release()
     {
-        // Unlike the other Release methods, this does not null s_infoCenterHost afterwards.
         InfoCenterHost* host = s_infoCenterHost;
         if (s_infoCenterHost != null)
         {
             InfoCenterHost_Dtor(s_infoCenterHost);
             delete(host);
         }
+        s_infoCenterHost = null;
+    }
+
+    internal static unsafe InfoCenterHost* InfoCenterHost_Ctor(InfoCenterHost* self)
+    {
+        *(InfoCenterImp**)self = null;
+        // A one-byte placeholder allocation, since the Imp object keeps no native state.
+        InfoCenterImp* memory = (InfoCenterImp*)@new(1ul);
+        // The flag is set on both branches, so the finally frees memory only if the Imp
+        // constructor threw.
+        bool memoryWasAllocated = false;
+        InfoCenterImp* imp;
+        try
+        {
+            if (memory != null)
+            {
+                imp = InfoCenterImp_Ctor(memory);
+                memoryWasAllocated = true;
+            }
+            else
+            {
+                imp = null;
+                memoryWasAllocated = true;
+            }
+        }
+        finally
+        {
+            if (!memoryWasAllocated)
+            {
+                delete(memory);
+            }
+        }
+        *(InfoCenterImp**)self = imp;
+        return self;
+    }
+
+    internal static unsafe InfoCenterImp* InfoCenterImp_Ctor(InfoCenterImp* self)
+    {
+        InfoToolbar infoToolbar = ComponentManager.InfoCenterToolBar;
+        infoToolbar.InfoToolbarButtonClicked += new EventHandler<InfoToolbarItemClickedEventArgs>(ButtonClickedEvent);
+        infoToolbar.RequestExchangeButtonUrl += new EventHandler<RequestExchangeButtonUrlEventArgs>(OnRequestAuthorizedURL);
+        return self;
+    }
+
+    /// <summary>
+    /// The module takes the toolbar's button clicks as its own, so the toolbar runs no default
+    /// action for them.
+    /// </summary>
+    internal static void ButtonClickedEvent(object sender, InfoToolbarItemClickedEventArgs args)
+    {
+        args.Handled = true;
     }
 
     internal static unsafe void* InfoCenterHost_DeletingDtor(InfoCenterHost* self, uint flags)

@@ -46,6 +46,14 @@ internal partial class Module1
         return self;
     }
 
+    internal static unsafe QuickAccessToolBarHost* s_quickAccessToolBarHost;
+
+    internal static unsafe QuickAccessToolBarHost* QuickAccessToolBarHost_Create()
+    {
+        s_quickAccessToolBarHost = QuickAccessToolBarHost_Ctor((QuickAccessToolBarHost*)@new((ulong)sizeof(QuickAccessToolBarHost)));
+        return s_quickAccessToolBarHost;
+    }
+
     internal static unsafe QuickAccessToolBarHost* QuickAccessToolBarHost_GetInstance()
     {
         return s_quickAccessToolBarHost;
@@ -181,6 +189,16 @@ internal partial class Module1
             return QuickAccessToolBarImp_IsEnabled(imp);
         }
         return false;
+    }
+
+    /// <summary>
+    /// The saved state is kept under this file name in the data folder.
+    /// </summary>
+    internal static unsafe QuickAccessToolBarImp* QuickAccessToolBarImp_Ctor(QuickAccessToolBarImp* self)
+    {
+        GCRootString_Alloc((GCRootString*)self);
+        GCRootString_Set((GCRootString*)self, "QuickAccessToolBar.xml");
+        return self;
     }
 
     internal static unsafe void QuickAccessToolBarImp_Dtor(QuickAccessToolBarImp* self)

@@ -16,6 +16,229 @@ using NativeTypes;
 
 internal partial class Module1
 {
+    /// <summary>
+    /// The screen's dots per inch, read by RibbonBar_InitializeDpi when a ribbon is attached.
+    /// </summary>
+    internal static int s_dpiX;
+    internal static int s_dpiY;
+
+    internal static unsafe RibbonBarHost* RibbonBarHost_Ctor(RibbonBarHost* self)
+    {
+        *(RibbonBarImp**)self = null;
+        // Sixteen bytes hold the Imp's GCRootHwndSource and GCRootRibbonControl handles.
+        RibbonBarImp* memory = (RibbonBarImp*)@new(16ul);
+        // The flag is set on both branches, so the finally frees memory only if the Imp
+        // constructor threw.
+        bool memoryWasAllocated = false;
+        RibbonBarImp* imp;
+        try
+        {
+            if (memory != null)
+            {
+                imp = RibbonBarImp_Ctor(memory);
+                memoryWasAllocated = true;
+            }
+            else
+            {
+                imp = null;
+                memoryWasAllocated = true;
+            }
+        }
+        finally
+        {
+            if (!memoryWasAllocated)
+            {
+                delete(memory);
+            }
+        }
+        *(RibbonBarImp**)self = imp;
+        return self;
+    }
+
+    /// <summary>
+    /// The window source stays empty until Attach; the ribbon control lives as long as the Imp.
+    /// </summary>
+    internal static unsafe RibbonBarImp* RibbonBarImp_Ctor(RibbonBarImp* self)
+    {
+        GCRootHwndSource_Alloc((GCRootHwndSource*)self);
+        GCRootRibbonControl_Alloc((GCRootRibbonControl*)((byte*)self + 8));
+        GCRootRibbonControl_Set((GCRootRibbonControl*)((byte*)self + 8), new CFDRibbonControl());
+        return self;
+    }
+
+    internal static unsafe void RibbonBarImp_Dtor(RibbonBarImp* self)
+    {
+        GCRootRibbonControl_Free((GCRootRibbonControl*)((byte*)self + 8));
+        GCRootHwndSource_Free((GCRootHwndSource*)self);
+    }
+
+    internal static unsafe Autodesk.Windows.RibbonControl RibbonBarImp_GetRibbonControl(RibbonBarImp* self)
+    {
+        return GCRootRibbonControl_Get((GCRootRibbonControl*)((byte*)self + 8));
+    }
+
+    /// <summary>
+    /// Moves the tabs of the ribbon that the XAML file describes into the hosted ribbon; false
+    /// when the file is missing.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool RibbonBarImp_LoadRibbon(RibbonBarImp* self, char* pszFile)
+    {
+        string file = new string(pszFile);
+        if (!System.IO.File.Exists(file))
+        {
+            return false;
+        }
+        System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(file);
+        // DTD processing is prohibited so the XAML ribbon file cannot pull in external entities.
+        reader.DtdProcessing = System.Xml.DtdProcessing.Prohibit;
+        Autodesk.Windows.RibbonControl loaded = (Autodesk.Windows.RibbonControl)System.Windows.Markup.XamlReader.Load(reader);
+        reader.Close();
+        Autodesk.Windows.RibbonControl ribbon = RibbonBarImp_GetRibbonControl(self);
+        foreach (Autodesk.Windows.RibbonTab tab in new System.Collections.Generic.List<Autodesk.Windows.RibbonTab>(loaded.Tabs))
+        {
+            loaded.Tabs.Remove(tab);
+            ribbon.Tabs.Add(tab);
+        }
+        return true;
+    }
+
+    internal static unsafe void RibbonBarImp_Refresh(RibbonBarImp* self)
+    {
+        RibbonBarImp_GetRibbonControl(self).UpdateLayout();
+    }
+
+    /// <summary>
+    /// Shows the ribbon control in a child window of hWnd.
+    /// </summary>
+    internal static unsafe void RibbonBarImp_Attach(RibbonBarImp* self, HWND__* hWnd)
+    {
+        RibbonBar_InitializeDpi();
+        HwndSourceParameters parameters = new HwndSourceParameters("RibbonBar");
+        parameters.ParentWindow = new IntPtr(hWnd);
+        // WS_CHILD | WS_VISIBLE
+        parameters.WindowStyle = 0x50000000;
+        HwndSource source = new HwndSource(parameters);
+        source.RootVisual = (System.Windows.Media.Visual)(object)RibbonBarImp_GetRibbonControl(self);
+        GCRootHwndSource_Set((GCRootHwndSource*)self, source);
+        RibbonBarImp_Resize(self);
+    }
+
+    internal static unsafe void RibbonBarImp_Detach(RibbonBarImp* self)
+    {
+        HwndSource source = GCRootHwndSource_Get((GCRootHwndSource*)self);
+        if (source != null)
+        {
+            source.RootVisual = null;
+            source.Dispose();
+            GCRootHwndSource_Set((GCRootHwndSource*)self, null);
+        }
+    }
+
+    /// <summary>
+    /// Fits the ribbon window to its parent's width and to the ribbon's height, from
+    /// device-independent units to pixels.
+    /// </summary>
+    internal static unsafe void RibbonBarImp_Resize(RibbonBarImp* self)
+    {
+        if (GCRootHwndSource_Get((GCRootHwndSource*)self) == null)
+        {
+            return;
+        }
+        UIElement ribbon = (UIElement)(object)RibbonBarImp_GetRibbonControl(self);
+        ribbon.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+        tagRECT rect;
+        GetClientRect(GetParent(RibbonBarImp_GetHwnd(self)), &rect);
+        int height = (int)(ribbon.DesiredSize.Height * s_dpiY / 96.0);
+        MoveWindow(RibbonBarImp_GetHwnd(self), 0, 0, rect.right - rect.left, height, 1);
+    }
+
+    internal static unsafe void RibbonBarImp_SetActiveTab(RibbonBarImp* self, char* tabName)
+    {
+        Autodesk.Windows.RibbonControl ribbon = RibbonBarImp_GetRibbonControl(self);
+        Autodesk.Windows.RibbonTab tab = ribbon.FindTab(new string(tabName));
+        if (tab != null)
+        {
+            ribbon.ActiveTab = tab;
+        }
+    }
+
+    /// <summary>
+    /// Returns the active tab's id in a buffer the host deletes, or null with no active tab.
+    /// </summary>
+    internal static unsafe char* RibbonBarImp_GetActiveTab(RibbonBarImp* self)
+    {
+        Autodesk.Windows.RibbonTab tab = RibbonBarImp_GetRibbonControl(self).ActiveTab;
+        if (tab == null)
+        {
+            return null;
+        }
+        StringToWchar text;
+        return StringToWchar_GetBuffer(StringToWchar_Ctor(&text, tab.Id));
+    }
+
+    internal static unsafe void RibbonBarImp_SetTabTitle(RibbonBarImp* self, char* tabName, char* title)
+    {
+        Autodesk.Windows.RibbonTab tab = RibbonBarImp_GetRibbonControl(self).FindTab(new string(tabName));
+        if (tab != null)
+        {
+            tab.Title = new string(title);
+        }
+    }
+
+    internal static unsafe void RibbonBarImp_RemoveTab(RibbonBarImp* self, char* tabName)
+    {
+        Autodesk.Windows.RibbonControl ribbon = RibbonBarImp_GetRibbonControl(self);
+        Autodesk.Windows.RibbonTab tab = ribbon.FindTab(new string(tabName));
+        if (tab != null)
+        {
+            ribbon.Tabs.Remove(tab);
+        }
+    }
+
+    internal static unsafe void RibbonBarImp_SetActiveTabIndex(RibbonBarImp* self, int index)
+    {
+        Autodesk.Windows.RibbonControl ribbon = RibbonBarImp_GetRibbonControl(self);
+        if (index >= 0 && index < ribbon.Tabs.Count)
+        {
+            ribbon.ActiveTab = ribbon.Tabs[index];
+        }
+    }
+
+    /// <summary>
+    /// -1 when no tab is active.
+    /// </summary>
+    internal static unsafe int RibbonBarImp_GetActiveTabIndex(RibbonBarImp* self)
+    {
+        Autodesk.Windows.RibbonControl ribbon = RibbonBarImp_GetRibbonControl(self);
+        return ribbon.Tabs.IndexOf(ribbon.ActiveTab);
+    }
+
+    internal static unsafe void RibbonBarImp_Minimize(RibbonBarImp* self)
+    {
+        RibbonBarImp_GetRibbonControl(self).IsMinimized = true;
+    }
+
+    internal static unsafe void RibbonBarImp_Restore(RibbonBarImp* self)
+    {
+        RibbonBarImp_GetRibbonControl(self).IsMinimized = false;
+    }
+
+    internal static unsafe void RibbonBarImp_Clear(RibbonBarImp* self)
+    {
+        RibbonBarImp_GetRibbonControl(self).Tabs.Clear();
+    }
+
+    internal static unsafe void RibbonBarImp_SetEnabled(RibbonBarImp* self, [MarshalAs(UnmanagedType.U1)] bool bEnabled)
+    {
+        RibbonBarImp_GetRibbonControl(self).IsEnabled = bEnabled;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool RibbonBarImp_IsEnabled(RibbonBarImp* self)
+    {
+        return RibbonBarImp_GetRibbonControl(self).IsEnabled;
+    }
     internal static unsafe void RibbonBarHost_Dtor(RibbonBarHost* self)
     {
         RibbonBarImp* imp = *(RibbonBarImp**)self;

@@ -1,5 +1,167 @@
+using NativeTypes;
+
 internal partial class Module1
 {
+    /// <summary>
+    /// Wraps a ribbon item for the native host; the item stays alive until the host is destroyed.
+    /// </summary>
+    internal static unsafe RibbonItemHost* RibbonItemHost_Ctor(RibbonItemHost* self, Autodesk.Windows.RibbonItem item)
+    {
+        *(RibbonItemImp**)self = null;
+        // Eight bytes hold the Imp's GCRootRibbonItem handle.
+        RibbonItemImp* memory = (RibbonItemImp*)@new(8ul);
+        // The flag is set on both branches, so the finally frees memory only if the Imp
+        // constructor threw.
+        bool memoryWasAllocated = false;
+        RibbonItemImp* imp;
+        try
+        {
+            if (memory != null)
+            {
+                imp = RibbonItemImp_Ctor(memory, item);
+                memoryWasAllocated = true;
+            }
+            else
+            {
+                imp = null;
+                memoryWasAllocated = true;
+            }
+        }
+        finally
+        {
+            if (!memoryWasAllocated)
+            {
+                delete(memory);
+            }
+        }
+        *(RibbonItemImp**)self = imp;
+        return self;
+    }
+
+    internal static unsafe void RibbonItemHost_Dtor(RibbonItemHost* self)
+    {
+        RibbonItemImp* imp = *(RibbonItemImp**)self;
+        if (imp != null)
+        {
+            RibbonItemImp_Dtor(imp);
+            delete(imp);
+        }
+        *(RibbonItemImp**)self = null;
+    }
+
+    internal static unsafe RibbonItemImp* RibbonItemHost_GetImp(RibbonItemHost* self)
+    {
+        return *(RibbonItemImp**)self;
+    }
+
+    internal static unsafe RibbonItemImp* RibbonItemImp_Ctor(RibbonItemImp* self, Autodesk.Windows.RibbonItem item)
+    {
+        GCRootRibbonItem_Alloc((GCRootRibbonItem*)self, item);
+        return self;
+    }
+
+    internal static unsafe void RibbonItemImp_Dtor(RibbonItemImp* self)
+    {
+        GCRootRibbonItem_Free((GCRootRibbonItem*)self);
+    }
+
+    internal static unsafe Autodesk.Windows.RibbonItem RibbonItemImp_GetItem(RibbonItemImp* self)
+    {
+        return GCRootRibbonItem_Get((GCRootRibbonItem*)self);
+    }
+
+    // Each kind of item host is a RibbonItemHost and holds nothing more.
+
+    internal static unsafe void RibbonComboHost_Dtor(RibbonComboHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
+    internal static unsafe void RibbonLabelHost_Dtor(RibbonLabelHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
+    internal static unsafe void RibbonCommandItemHost_Dtor(RibbonCommandItemHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
+    internal static unsafe void RibbonCheckBoxHost_Dtor(RibbonCheckBoxHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
+    internal static unsafe void RibbonMenuItemHost_Dtor(RibbonMenuItemHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
+    internal static unsafe void RibbonButtonHost_Dtor(RibbonButtonHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
+    internal static unsafe void RibbonToggleButtonHost_Dtor(RibbonToggleButtonHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
+    internal static unsafe void RibbonListButtonHost_Dtor(RibbonListButtonHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
+    internal static unsafe void RibbonRadioButtonGroupHost_Dtor(RibbonRadioButtonGroupHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
+    internal static unsafe void RibbonSplitButtonHost_Dtor(RibbonSplitButtonHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
+    internal static unsafe void RibbonMenuButtonHost_Dtor(RibbonMenuButtonHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
+    internal static unsafe void RibbonCheckListButtonHost_Dtor(RibbonCheckListButtonHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
+    internal static unsafe void RibbonSliderHost_Dtor(RibbonSliderHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
+    internal static unsafe void RibbonSpinnerHost_Dtor(RibbonSpinnerHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
+    internal static unsafe void RibbonDoubleSpinnerHost_Dtor(RibbonDoubleSpinnerHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
+    internal static unsafe void RibbonTextBoxHost_Dtor(RibbonTextBoxHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
+    internal static unsafe void RibbonRowPanelHost_Dtor(RibbonRowPanelHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
+    internal static unsafe void RibbonFoldPanelHost_Dtor(RibbonFoldPanelHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
     /// <summary>
     /// Scalar deleting destructor: the destructor always runs, and bit 0 of flags decides whether
     /// the memory is also freed. For example, flags 1 destroys and frees, while flags 0 only

@@ -13,6 +13,11 @@ using NativeTypes;
 
 internal partial class Module1
 {
+    internal static unsafe void RibbonListHost_Dtor(RibbonListHost* self)
+    {
+        RibbonItemHost_Dtor((RibbonItemHost*)self);
+    }
+
     /// <summary>
     /// Destroys the list host and frees its memory only when bit 0 of flags is set; the pointer is
     /// returned either way.

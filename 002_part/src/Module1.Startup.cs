@@ -33,10 +33,11 @@ internal unsafe partial class Module1
     internal static Progress InitializedPerAppDomain;
     /// <summary>
     /// Begin and end pointers of the per-app-domain exit list are kept encoded with EncodePointer
-    /// and must be decoded before use.
+    /// and must be decoded before use. The lists hold function pointers typed as void*, since Mono
+    /// cannot compile code that names a pointer to a function pointer.
     /// </summary>
     [FixedAddressValueType]
-    internal static delegate*<void>* __onexitend_app_domain;
+    internal static void** __onexitend_app_domain;
     [FixedAddressValueType]
     internal static void* LockHandle;
     /// <summary>
@@ -47,7 +48,202 @@ internal unsafe partial class Module1
     [FixedAddressValueType]
     internal static ulong __exit_list_size_app_domain;
     [FixedAddressValueType]
-    internal static delegate*<void>* __onexitbegin_app_domain;
+    internal static void** __onexitbegin_app_domain;
+    [FixedAddressValueType]
+    internal static void** __onexitbegin_m;
+    [FixedAddressValueType]
+    internal static void** __onexitend_m;
+    [FixedAddressValueType]
+    internal static ulong __exit_list_size;
+    /// <summary>
+    /// Counts the app domains that loaded the module; the last one to unload releases the default
+    /// domain.
+    /// </summary>
+    [FixedAddressValueType]
+    internal static int AppDomainCount;
+    [FixedAddressValueType]
+    internal static uint __scrt_native_dllmain_reason;
+    [FixedAddressValueType]
+    internal static __scrt_native_startup_state __scrt_current_native_startup_state;
+    [FixedAddressValueType]
+    internal static bool PerProcessReady;
+    [FixedAddressValueType]
+    internal static bool NativeReady;
+    [FixedAddressValueType]
+    internal static bool CrtStarted;
+    [FixedAddressValueType]
+    internal static bool Entered;
+
+    /// <summary>
+    /// The module's start, as the native module's static constructor was.
+    /// </summary>
+    [ModuleInitializer]
+    [SecuritySafeCritical]
+    internal static void ModuleConstructor()
+    {
+        LanguageSupport languageSupport;
+        LanguageSupport_Ctor(&languageSupport);
+        try
+        {
+            LanguageSupport_Initialize(&languageSupport);
+        }
+        finally
+        {
+            LanguageSupport_Dtor(&languageSupport);
+        }
+    }
+
+    /// <summary>
+    /// Destroys count elements of size bytes from the last to the first, as C++ destroys an array.
+    /// </summary>
+    [SecurityCritical]
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    internal static void __ehvec_dtor(void* ptr, ulong size, ulong count, delegate*<void*, void> destructor)
+    {
+        byte* element = (byte*)ptr + size * count;
+        while (count > 0ul)
+        {
+            count--;
+            element -= size;
+            destructor(element);
+        }
+    }
+
+    // The module keeps process-wide state (the process exit list) and links the C runtime.
+    internal static bool HasPerProcess()
+    {
+        return true;
+    }
+
+    internal static bool HasNative()
+    {
+        return true;
+    }
+
+    [SecurityCritical]
+    internal static void LanguageSupport_InitializeModule(LanguageSupport* self)
+    {
+        IsDefaultDomain = AppDomain.CurrentDomain.IsDefaultAppDomain();
+        LanguageSupport_InitializeDefaultAppDomain(self);
+        GCRootString_Set((GCRootString*)self, "The C++ module failed to load during appdomain initialization.\n");
+        InitializedPerAppDomain = Progress.Started;
+        _initatexit_app_domain();
+        InitializedPerAppDomain = Progress.Finished;
+        LanguageSupport_InitializeUninitializer(self);
+        Initialized = 1;
+    }
+
+    /// <summary>
+    /// Starts the C runtime and sets up the process exit list, each once per process.
+    /// </summary>
+    [SecurityCritical]
+    internal static void InitializeDefaultAppDomain()
+    {
+        if (NeedsInitialization())
+        {
+            Entered = true;
+            if (HasNative() && !NativeReady)
+            {
+                InitializedNative = Progress.Started;
+                __scrt_current_native_startup_state = __scrt_native_startup_state.initializing;
+                CrtStarted = true;
+                __scrt_current_native_startup_state = __scrt_native_startup_state.initialized;
+                NativeReady = true;
+                InitializedNative = Progress.Finished;
+            }
+            if (HasPerProcess() && !PerProcessReady)
+            {
+                InitializedPerProcess = Progress.Started;
+                _initatexit_m();
+                PerProcessReady = true;
+                InitializedPerProcess = Progress.Finished;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Runs in the last domain to unload; only one domain runs here, the default one.
+    /// </summary>
+    [SecurityCritical]
+    internal static void ReleaseDefaultDomain()
+    {
+        if (NeedsUninitialization())
+        {
+            Entered = false;
+            UninitializeDefaultDomain(null);
+        }
+    }
+
+    /// <summary>
+    /// Runs the process exit list, last entry first, frees it and drops its lock reference.
+    /// </summary>
+    [SecurityCritical]
+    internal static void _exit_callback()
+    {
+        if (__exit_list_size != 0ul)
+        {
+            RunExitList(__onexitbegin_m, __onexitend_m);
+            __onexitbegin_m = null;
+            __onexitend_m = null;
+            __exit_list_size = 0ul;
+            UninitializeLock();
+        }
+    }
+
+    [SecurityCritical]
+    internal static void _app_exit_callback()
+    {
+        if (__exit_list_size_app_domain != 0ul)
+        {
+            RunExitList(__onexitbegin_app_domain, __onexitend_app_domain);
+            __onexitbegin_app_domain = null;
+            __onexitend_app_domain = null;
+            __exit_list_size_app_domain = 0ul;
+            UninitializeLock();
+        }
+    }
+
+    [SecurityCritical]
+    internal static void RunExitList(void** encodedBegin, void** encodedEnd)
+    {
+        void** begin = (void**)DecodePointer(encodedBegin);
+        void** end = (void**)DecodePointer(encodedEnd);
+        while (end > begin)
+        {
+            end--;
+            if (*end != null)
+            {
+                ((delegate*<void>)*end)();
+            }
+        }
+        Marshal.FreeHGlobal(new IntPtr(begin));
+    }
+
+    [SecurityCritical]
+    [DebuggerStepThrough]
+    internal static object GetLockObject()
+    {
+        ValueType handle = GetLockHandle();
+        return handle != null ? ((GCHandle)handle).Target : null;
+    }
+
+    [SecurityCritical]
+    [DebuggerStepThrough]
+    internal static void SetLockObjectHandle(object value)
+    {
+        LockHandle = GCHandle.ToIntPtr(GCHandle.Alloc(value)).ToPointer();
+    }
+
+    [SecurityCritical]
+    [DebuggerStepThrough]
+    internal static void ReleaseLockObject()
+    {
+        if (LockHandle != null)
+        {
+            GCHandle.FromIntPtr(new IntPtr(LockHandle)).Free();
+            LockHandle = null;
+        }
+    }
 
     /// <summary>
     /// Widens the int count to ulong and forwards to the ulong overload, so both overloads share
@@ -426,7 +622,7 @@ internal unsafe partial class Module1
             // 32.
             IntPtr memory = Marshal.AllocHGlobal(256);
             // Begin and end start equal, meaning the list is empty; both are stored encoded.
-            __onexitbegin_m = (delegate*<void>*)EncodePointer(memory.ToPointer());
+            __onexitbegin_m = (void**)EncodePointer(memory.ToPointer());
             __onexitend_m = __onexitbegin_m;
             __exit_list_size = 32ul;
             result = 1;
@@ -442,7 +638,7 @@ internal unsafe partial class Module1
         if (InitializeLock())
         {
             IntPtr memory = Marshal.AllocHGlobal(256);
-            __onexitbegin_app_domain = (delegate*<void>*)EncodePointer(memory.ToPointer());
+            __onexitbegin_app_domain = (void**)EncodePointer(memory.ToPointer());
             __onexitend_app_domain = __onexitbegin_app_domain;
             __exit_list_size_app_domain = 32ul;
         }

@@ -57,6 +57,14 @@ internal partial class Module1
         return self;
     }
 
+    internal static unsafe StatusBarHost* s_statusBarHost;
+
+    internal static unsafe StatusBarHost* StatusBarHost_Create(HWND__* hWndApplicationStatusBar)
+    {
+        s_statusBarHost = StatusBarHost_Ctor((StatusBarHost*)@new((ulong)sizeof(StatusBarHost)), hWndApplicationStatusBar);
+        return s_statusBarHost;
+    }
+
     internal static unsafe StatusBarHost* StatusBarHost_GetInstance()
     {
         return s_statusBarHost;

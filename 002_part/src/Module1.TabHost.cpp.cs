@@ -13,6 +13,20 @@ using NativeTypes;
 
 internal partial class Module1
 {
+    /// <summary>
+    /// The tab host's Imp is the GC root of its ribbon tab.
+    /// </summary>
+    internal static unsafe void RibbonTabHost_Dtor(RibbonTabHost* self)
+    {
+        GCRootRibbonTab* imp = *(GCRootRibbonTab**)self;
+        if (imp != null)
+        {
+            GCRootRibbonTab_Free(imp);
+            delete(imp);
+        }
+        *(GCRootRibbonTab**)self = null;
+    }
+
     internal static unsafe void* RibbonTabHost_DeletingDtor(RibbonTabHost* self, uint flags)
     {
         RibbonTabHost_Dtor(self);

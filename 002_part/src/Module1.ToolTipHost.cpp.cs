@@ -94,9 +94,24 @@ internal partial class Module1
         return self;
     }
 
+    internal static unsafe ToolTipHost* s_toolTipHost;
+
+    internal static unsafe ToolTipHost* ToolTipHost_Create()
+    {
+        s_toolTipHost = ToolTipHost_Ctor((ToolTipHost*)@new((ulong)sizeof(ToolTipHost)));
+        return s_toolTipHost;
+    }
+
     internal static unsafe ToolTipHost* ToolTipHost_GetInstance()
     {
         return s_toolTipHost;
+    }
+
+    internal static unsafe ToolTipImp* ToolTipImp_Ctor(ToolTipImp* self)
+    {
+        GCRootToolTip_Alloc((GCRootToolTip*)self);
+        GCRootToolTip_Set((GCRootToolTip*)self, new Autodesk.Internal.Windows.ToolTip());
+        return self;
     }
 
     internal static unsafe void ToolTipHost_Show(ToolTipHost* self, char* pszXamlFile, char* pszKey)

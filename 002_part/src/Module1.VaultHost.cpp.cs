@@ -48,9 +48,64 @@ internal partial class Module1
         return self;
     }
 
+    internal static unsafe VaultHost* s_vaultHost;
+
+    internal static unsafe VaultHost* VaultHost_Create()
+    {
+        s_vaultHost = VaultHost_Ctor((VaultHost*)@new((ulong)sizeof(VaultHost)));
+        return s_vaultHost;
+    }
+
     internal static unsafe VaultHost* VaultHost_GetInstance()
     {
         return s_vaultHost;
+    }
+
+    internal static unsafe VaultHost* VaultHost_Ctor(VaultHost* self)
+    {
+        *(VaultImp**)self = null;
+        // Eight bytes hold the Imp's GCRootConnection handle.
+        VaultImp* memory = (VaultImp*)@new(8ul);
+        // The flag is set on both branches, so the finally frees memory only if the Imp
+        // constructor threw.
+        bool memoryWasAllocated = false;
+        VaultImp* imp;
+        try
+        {
+            if (memory != null)
+            {
+                imp = VaultImp_Ctor(memory);
+                memoryWasAllocated = true;
+            }
+            else
+            {
+                imp = null;
+                memoryWasAllocated = true;
+            }
+        }
+        finally
+        {
+            if (!memoryWasAllocated)
+            {
+                delete(memory);
+            }
+        }
+        *(VaultImp**)self = imp;
+        return self;
+    }
+
+    /// <summary>
+    /// The connection is null until a login succeeds.
+    /// </summary>
+    internal static unsafe VaultImp* VaultImp_Ctor(VaultImp* self)
+    {
+        GCRootConnection_Alloc((GCRootConnection*)self, null);
+        return self;
+    }
+
+    internal static unsafe void VaultImp_Dtor(VaultImp* self)
+    {
+        GCRootConnection_Free((GCRootConnection*)self);
     }
 
     internal static unsafe void VaultHost_LogIn(VaultHost* self)
@@ -175,6 +230,78 @@ internal partial class Module1
         {
             File.Delete(path);
         }
+    }
+
+    /// <summary>
+    /// Checks the local file in to the vault folder folderId, as a new file when fileId is 0 and
+    /// as a new version of fileId otherwise.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool VaultImp_CheckInFile(VaultImp* self, char* fileName, long folderId, long fileId, char* comment)
+    {
+        if (!VaultImp_IsConnected(self))
+        {
+            return false;
+        }
+        Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections.Connection connection = GCRootConnection_Get((GCRootConnection*)self);
+        return connection.CheckInFile(new string(fileName), folderId, fileId, new string(comment)) != null;
+    }
+
+    /// <summary>
+    /// Copies the vault file into the local folder and returns its local path, also stored in
+    /// *localPath when that is given; null when the vault has no such file. The host deletes the
+    /// returned string.
+    /// </summary>
+    internal static unsafe char* VaultImp_GetFile(VaultImp* self, char* fileName, char** localPath, char* folder)
+    {
+        if (!VaultImp_IsConnected(self))
+        {
+            return null;
+        }
+        string path = GCRootConnection_Get((GCRootConnection*)self).GetFile(new string(fileName), new string(folder));
+        if (path == null)
+        {
+            return null;
+        }
+        StringToWchar text;
+        char* buffer = StringToWchar_GetBuffer(StringToWchar_Ctor(&text, path));
+        if (localPath != null)
+        {
+            *localPath = buffer;
+        }
+        return buffer;
+    }
+
+    /// <summary>
+    /// Lets the user pick a vault folder (type 0) or file (any other type); returns false when
+    /// nothing was picked.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool VaultImp_SelectEntity(VaultImp* self, int type, long* id, char** name)
+    {
+        if (!VaultImp_IsConnected(self))
+        {
+            return false;
+        }
+        Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities.IEntity entity = Autodesk.DataManagement.Client.Framework.Vault.Forms.Library.SelectEntity(GCRootConnection_Get((GCRootConnection*)self), type == 0);
+        if (entity == null)
+        {
+            return false;
+        }
+        *id = entity.Id;
+        StringToWchar text;
+        *name = StringToWchar_GetBuffer(StringToWchar_Ctor(&text, entity.Name));
+        return true;
+    }
+
+    internal static unsafe char* VaultImp_GetServer(VaultImp* self)
+    {
+        if (GCRootConnection_GetTarget((GCRootConnection*)self) == null)
+        {
+            return null;
+        }
+        StringToWchar text;
+        return StringToWchar_GetBuffer(StringToWchar_Ctor(&text, GCRootConnection_Get((GCRootConnection*)self).Server));
     }
 
     internal static unsafe void VaultImp_Reset(VaultImp* self)

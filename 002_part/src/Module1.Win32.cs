@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.ConstrainedExecution;
 using System.Runtime.InteropServices;
@@ -50,19 +51,25 @@ internal unsafe partial class Module1
     internal static extern char* wcstok_s(char* p0, char* p1, char** p2);
 
     // new
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern void* @new(ulong p0);
+    internal static void* @new(ulong p0)
+    {
+        return Marshal.AllocHGlobal(new IntPtr((long)p0)).ToPointer();
+    }
 
     // sized delete
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern void delete_sized(void* p0, ulong p1);
+    internal static void delete_sized(void* p0, ulong p1)
+    {
+        delete(p0);
+    }
 
     // delete
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern void delete(void* p0);
+    internal static void delete(void* p0)
+    {
+        Marshal.FreeHGlobal(new IntPtr(p0));
+    }
 
     // wcsstr
     [DllImport("ucrtbase.dll", EntryPoint = "wcsstr", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
@@ -105,6 +112,12 @@ internal unsafe partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern HDC__* GetDC(HWND__* p0);
+
+    // GetParent
+    [DllImport("USER32.dll", EntryPoint = "GetParent", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern HWND__* GetParent(HWND__* p0);
 
     // GetClientRect
     [DllImport("USER32.dll", EntryPoint = "GetClientRect", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]

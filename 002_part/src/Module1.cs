@@ -9,6 +9,21 @@ using NativeTypes;
 
 internal partial class Module1
 {
+    /// <summary>
+    /// Copies value into a buffer from @new; whoever takes the buffer from GetBuffer deletes it.
+    /// </summary>
+    internal static unsafe StringToWchar* StringToWchar_Ctor(StringToWchar* self, string value)
+    {
+        char* buffer = (char*)@new((ulong)(value.Length + 1) * 2ul);
+        for (int index = 0; index < value.Length; index++)
+        {
+            buffer[index] = value[index];
+        }
+        buffer[value.Length] = '\0';
+        *(char**)self = buffer;
+        return self;
+    }
+
     internal static unsafe char* StringToWchar_GetBuffer(StringToWchar* self)
     {
         // The first field of StringToWchar is the pointer to its character buffer.
