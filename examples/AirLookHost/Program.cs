@@ -122,8 +122,12 @@ unsafe class Program
                 Console.Write(" | get into {0}: {1}", args[1], Take(Module1.VaultHost_GetFile(vault, Native(name), null, Native(args[1]))));
             }
         }
-        Module1.VaultHost_LogOut(vault);
-        Console.WriteLine(" | after logout: logged in={0}", Module1.VaultHost_IsLoggedIn(vault));
+        if (Module1.VaultHost_IsLoggedIn(vault))
+        {
+            Module1.VaultHost_LogOut(vault);
+            Console.Write(" | after logout: logged in={0}", Module1.VaultHost_IsLoggedIn(vault));
+        }
+        Console.WriteLine();
 
         Module1.RibbonItemHost_DeletingDtor(save, 1u);
         Module1.RibbonItemHost_DeletingDtor(open, 1u);
