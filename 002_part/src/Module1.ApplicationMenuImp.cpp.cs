@@ -64,10 +64,16 @@ internal unsafe partial class Module1
     internal static unsafe void ApplicationMenuImp_LoadMenuContent(ApplicationMenuImp* self, char* pszFile)
     {
         XmlTextReader reader = new XmlTextReader(new string(pszFile));
-        // DTD processing is prohibited so the XAML menu file cannot pull in external entities.
-        reader.DtdProcessing = DtdProcessing.Prohibit;
-        ComponentManager.ApplicationMenu.MenuContent = (MenuContent)XamlReader.Load(reader);
-        reader.Close();
+        try
+        {
+            // DTD processing is prohibited so the XAML menu file cannot pull in external entities.
+            reader.DtdProcessing = DtdProcessing.Prohibit;
+            ComponentManager.ApplicationMenu.MenuContent = (MenuContent)XamlReader.Load(reader);
+        }
+        finally
+        {
+            reader.Close();
+        }
     }
 
     internal static unsafe void ApplicationMenuImp_AddRecentDocument(ApplicationMenuImp* self, char* pszFile)

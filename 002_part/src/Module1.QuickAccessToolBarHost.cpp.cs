@@ -315,8 +315,14 @@ internal partial class Module1
         string state = ComponentManager.SaveState();
         // StreamWriter creates or overwrites the file at the path.
         StreamWriter writer = new StreamWriter(path);
-        writer.Write(state);
-        writer.Close();
+        try
+        {
+            writer.Write(state);
+        }
+        finally
+        {
+            writer.Close();
+        }
     }
 
     internal static unsafe void QuickAccessToolBarImp_SetEnabled(QuickAccessToolBarImp* self, [MarshalAs(UnmanagedType.U1)] bool bEnabled)

@@ -90,10 +90,17 @@ internal partial class Module1
             return false;
         }
         System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(file);
-        // DTD processing is prohibited so the XAML ribbon file cannot pull in external entities.
-        reader.DtdProcessing = System.Xml.DtdProcessing.Prohibit;
-        Autodesk.Windows.RibbonControl loaded = (Autodesk.Windows.RibbonControl)System.Windows.Markup.XamlReader.Load(reader);
-        reader.Close();
+        Autodesk.Windows.RibbonControl loaded;
+        try
+        {
+            // DTD processing is prohibited so the XAML ribbon file cannot pull in external entities.
+            reader.DtdProcessing = System.Xml.DtdProcessing.Prohibit;
+            loaded = (Autodesk.Windows.RibbonControl)System.Windows.Markup.XamlReader.Load(reader);
+        }
+        finally
+        {
+            reader.Close();
+        }
         Autodesk.Windows.RibbonControl ribbon = RibbonBarImp_GetRibbonControl(self);
         foreach (Autodesk.Windows.RibbonTab tab in new System.Collections.Generic.List<Autodesk.Windows.RibbonTab>(loaded.Tabs))
         {
