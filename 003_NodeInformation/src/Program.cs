@@ -26,12 +26,18 @@ namespace NodeInformation
                     {
                         Console.WriteLine("Cores");
                     }
-                    ManagementObjectSearcher searcher = new ManagementObjectSearcher("Select * from Win32_Processor");
-                    // One line is printed per processor socket, so a two-socket machine prints two
-                    // core counts.
-                    foreach (ManagementObject info in searcher.Get())
+                    using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("Select * from Win32_Processor"))
+                    using (ManagementObjectCollection processors = searcher.Get())
                     {
-                        Console.WriteLine("{0}", info["NumberOfCores"]);
+                        // One line is printed per processor socket, so a two-socket machine prints two
+                        // core counts.
+                        foreach (ManagementObject info in processors)
+                        {
+                            using (info)
+                            {
+                                Console.WriteLine("{0}", info["NumberOfCores"]);
+                            }
+                        }
                     }
                 }
                 else if (sArg.StartsWith("-cluster", StringComparison.OrdinalIgnoreCase))
