@@ -13,19 +13,8 @@ using NativeTypes;
 internal partial class Module1
 {
     #region "Pimpl Extensions"
-    /// <summary>
-    /// The Get and GetTarget pairs below are identical; both cast the handle target and return null
-    /// when nothing is stored.
-    /// </summary>
     [SecuritySafeCritical]
     internal static unsafe CFDRibbonControl GCRootRibbonControl_Get(GCRootRibbonControl* root)
-    {
-        GCHandle handle = (GCHandle)new IntPtr(*(long*)root);
-        return (CFDRibbonControl)handle.Target;
-    }
-
-    [SecuritySafeCritical]
-    internal static unsafe CFDRibbonControl GCRootRibbonControl_GetTarget(GCRootRibbonControl* root)
     {
         GCHandle handle = (GCHandle)new IntPtr(*(long*)root);
         return (CFDRibbonControl)handle.Target;
@@ -60,13 +49,6 @@ internal partial class Module1
 
     [SecuritySafeCritical]
     internal static unsafe System.Windows.Interop.HwndSource GCRootHwndSource_Get(GCRootHwndSource* root)
-    {
-        GCHandle handle = (GCHandle)new IntPtr(*(long*)root);
-        return (System.Windows.Interop.HwndSource)handle.Target;
-    }
-
-    [SecuritySafeCritical]
-    internal static unsafe System.Windows.Interop.HwndSource GCRootHwndSource_GetTarget(GCRootHwndSource* root)
     {
         GCHandle handle = (GCHandle)new IntPtr(*(long*)root);
         return (System.Windows.Interop.HwndSource)handle.Target;
@@ -137,13 +119,6 @@ internal partial class Module1
 
     [SecuritySafeCritical]
     internal static unsafe Autodesk.Windows.RibbonItem GCRootRibbonItem_Get(GCRootRibbonItem* root)
-    {
-        GCHandle handle = (GCHandle)new IntPtr(*(long*)root);
-        return (Autodesk.Windows.RibbonItem)handle.Target;
-    }
-
-    [SecuritySafeCritical]
-    internal static unsafe Autodesk.Windows.RibbonItem GCRootRibbonItem_GetTarget(GCRootRibbonItem* root)
     {
         GCHandle handle = (GCHandle)new IntPtr(*(long*)root);
         return (Autodesk.Windows.RibbonItem)handle.Target;
@@ -244,13 +219,6 @@ internal partial class Module1
 
     [SecuritySafeCritical]
     internal static unsafe Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections.Connection GCRootConnection_Get(GCRootConnection* root)
-    {
-        GCHandle handle = (GCHandle)new IntPtr(*(long*)root);
-        return (Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections.Connection)handle.Target;
-    }
-
-    [SecuritySafeCritical]
-    internal static unsafe Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections.Connection GCRootConnection_GetTarget(GCRootConnection* root)
     {
         GCHandle handle = (GCHandle)new IntPtr(*(long*)root);
         return (Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections.Connection)handle.Target;

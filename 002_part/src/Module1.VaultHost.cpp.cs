@@ -166,7 +166,7 @@ internal partial class Module1
         // A failed or cancelled login stores null; preferences are saved only when a connection
         // was made.
         GCRootConnection_Set((GCRootConnection*)self, Autodesk.DataManagement.Client.Framework.Vault.Forms.Library.Login(settings));
-        if (GCRootConnection_GetTarget((GCRootConnection*)self) != null)
+        if (GCRootConnection_Get((GCRootConnection*)self) != null)
         {
             Autodesk.DataManagement.Client.Framework.Forms.Library.ApplicationPreferences.Save();
         }
@@ -176,7 +176,7 @@ internal partial class Module1
     {
         Autodesk.DataManagement.Client.Framework.Vault.Forms.Settings.LoginSettings settings = new Autodesk.DataManagement.Client.Framework.Vault.Forms.Settings.LoginSettings();
         GCRootConnection_Set((GCRootConnection*)self, Autodesk.DataManagement.Client.Framework.Vault.Forms.Library.Login(settings));
-        if (GCRootConnection_GetTarget((GCRootConnection*)self) != null)
+        if (GCRootConnection_Get((GCRootConnection*)self) != null)
         {
             Autodesk.DataManagement.Client.Framework.Forms.Library.ApplicationPreferences.Save();
         }
@@ -185,14 +185,14 @@ internal partial class Module1
     internal static unsafe void VaultImp_LogOut(VaultImp* self)
     {
         // The stored connection stays in place after LogOut.
-        Autodesk.DataManagement.Client.Framework.Vault.Library.ConnectionManager.LogOut(GCRootConnection_GetTarget((GCRootConnection*)self));
+        Autodesk.DataManagement.Client.Framework.Vault.Library.ConnectionManager.LogOut(GCRootConnection_Get((GCRootConnection*)self));
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool VaultImp_IsConnected(VaultImp* self)
     {
         // A null connection counts as not connected; IsLoggedIn applies the same test.
-        if (GCRootConnection_GetTarget((GCRootConnection*)self) != null)
+        if (GCRootConnection_Get((GCRootConnection*)self) != null)
         {
             return GCRootConnection_Get((GCRootConnection*)self).IsConnected;
         }
@@ -208,7 +208,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool VaultImp_IsLoggedIn(VaultImp* self)
     {
-        if (GCRootConnection_GetTarget((GCRootConnection*)self) != null)
+        if (GCRootConnection_Get((GCRootConnection*)self) != null)
         {
             return GCRootConnection_Get((GCRootConnection*)self).IsConnected;
         }
@@ -296,7 +296,7 @@ internal partial class Module1
 
     internal static unsafe char* VaultImp_GetServer(VaultImp* self)
     {
-        if (GCRootConnection_GetTarget((GCRootConnection*)self) == null)
+        if (GCRootConnection_Get((GCRootConnection*)self) == null)
         {
             return null;
         }
