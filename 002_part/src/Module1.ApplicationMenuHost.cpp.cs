@@ -22,24 +22,24 @@ internal unsafe partial class Module1
         ApplicationMenuImp* memory = (ApplicationMenuImp*)@new(1ul);
         // The flag is set on both branches, so the finally frees memory only if the Imp
         // constructor threw.
-        bool memoryWasAllocated = false;
+        bool impConstructed = false;
         ApplicationMenuImp* imp;
         try
         {
             if (memory != null)
             {
                 imp = ApplicationMenuImp_Ctor(memory);
-                memoryWasAllocated = true;
+                impConstructed = true;
             }
             else
             {
                 imp = null;
-                memoryWasAllocated = true;
+                impConstructed = true;
             }
         }
         finally
         {
-            if (!memoryWasAllocated)
+            if (!impConstructed)
             {
                 delete(memory);
             }

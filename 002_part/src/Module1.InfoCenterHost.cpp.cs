@@ -30,24 +30,24 @@ internal partial class Module1
         InfoCenterImp* memory = (InfoCenterImp*)@new(1ul);
         // The flag is set on both branches, so the finally frees memory only if the Imp
         // constructor threw.
-        bool memoryWasAllocated = false;
+        bool impConstructed = false;
         InfoCenterImp* imp;
         try
         {
             if (memory != null)
             {
                 imp = InfoCenterImp_Ctor(memory);
-                memoryWasAllocated = true;
+                impConstructed = true;
             }
             else
             {
                 imp = null;
-                memoryWasAllocated = true;
+                impConstructed = true;
             }
         }
         finally
         {
-            if (!memoryWasAllocated)
+            if (!impConstructed)
             {
                 delete(memory);
             }

@@ -29,24 +29,24 @@ internal partial class Module1
         RibbonBarImp* memory = (RibbonBarImp*)@new(16ul);
         // The flag is set on both branches, so the finally frees memory only if the Imp
         // constructor threw.
-        bool memoryWasAllocated = false;
+        bool impConstructed = false;
         RibbonBarImp* imp;
         try
         {
             if (memory != null)
             {
                 imp = RibbonBarImp_Ctor(memory);
-                memoryWasAllocated = true;
+                impConstructed = true;
             }
             else
             {
                 imp = null;
-                memoryWasAllocated = true;
+                impConstructed = true;
             }
         }
         finally
         {
-            if (!memoryWasAllocated)
+            if (!impConstructed)
             {
                 delete(memory);
             }

@@ -12,24 +12,24 @@ internal partial class Module1
         RibbonItemImp* memory = (RibbonItemImp*)@new(8ul);
         // The flag is set on both branches, so the finally frees memory only if the Imp
         // constructor threw.
-        bool memoryWasAllocated = false;
+        bool impConstructed = false;
         RibbonItemImp* imp;
         try
         {
             if (memory != null)
             {
                 imp = RibbonItemImp_Ctor(memory, item);
-                memoryWasAllocated = true;
+                impConstructed = true;
             }
             else
             {
                 imp = null;
-                memoryWasAllocated = true;
+                impConstructed = true;
             }
         }
         finally
         {
-            if (!memoryWasAllocated)
+            if (!impConstructed)
             {
                 delete(memory);
             }

@@ -7,24 +7,24 @@ internal partial class Module1
         StatusBarImp* memory = (StatusBarImp*)@new(1ul);
         // The flag is set on both branches, so the finally frees memory only if the Imp
         // constructor threw.
-        bool memoryWasAllocated = false;
+        bool impConstructed = false;
         StatusBarImp* imp;
         try
         {
             if (memory != null)
             {
                 imp = StatusBarImp_Ctor(memory, hWndApplicationStatusBar);
-                memoryWasAllocated = true;
+                impConstructed = true;
             }
             else
             {
                 imp = null;
-                memoryWasAllocated = true;
+                impConstructed = true;
             }
         }
         finally
         {
-            if (!memoryWasAllocated)
+            if (!impConstructed)
             {
                 delete(memory);
             }

@@ -68,24 +68,24 @@ internal partial class Module1
         VaultImp* memory = (VaultImp*)@new(8ul);
         // The flag is set on both branches, so the finally frees memory only if the Imp
         // constructor threw.
-        bool memoryWasAllocated = false;
+        bool impConstructed = false;
         VaultImp* imp;
         try
         {
             if (memory != null)
             {
                 imp = VaultImp_Ctor(memory);
-                memoryWasAllocated = true;
+                impConstructed = true;
             }
             else
             {
                 imp = null;
-                memoryWasAllocated = true;
+                impConstructed = true;
             }
         }
         finally
         {
-            if (!memoryWasAllocated)
+            if (!impConstructed)
             {
                 delete(memory);
             }
