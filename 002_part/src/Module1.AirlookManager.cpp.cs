@@ -100,8 +100,7 @@ internal partial class Module1
 
     internal static unsafe HWND__* AirlookManager_GetApplicationWindow(AirlookManager* self)
     {
-        IntPtr window = Autodesk.Windows.ComponentManager.ApplicationWindow;
-        return (HWND__*)window.ToPointer();
+        return (HWND__*)Autodesk.Windows.ComponentManager.ApplicationWindow.ToPointer();
     }
 
     [return: MarshalAs(UnmanagedType.U1)]

@@ -61,13 +61,10 @@ internal unsafe partial class Module1
 
     internal static unsafe void ApplicationMenuHost_Release()
     {
-        // The pointer is kept in a local before the destructor runs so the same block is freed,
-        // and the singleton is then nulled.
-        ApplicationMenuHost* host = s_applicationMenuHost;
         if (s_applicationMenuHost != null)
         {
             ApplicationMenuHost_Dtor(s_applicationMenuHost);
-            delete(host);
+            delete(s_applicationMenuHost);
         }
         s_applicationMenuHost = null;
     }

@@ -17,8 +17,6 @@ using NativeTypes;
 
 internal unsafe partial class Module1
 {
-    // Methods
-
     internal static unsafe ApplicationMenuImp* ApplicationMenuImp_Ctor(ApplicationMenuImp* self)
     {
         return self;
@@ -44,10 +42,8 @@ internal unsafe partial class Module1
         menu.RecentDocumentsButton.IsVisible = false;
         menu.OpenDocumentsButton.IsVisible = false;
         menu.IsDocumentViewButtonVisible = false;
-        RibbonCommandItem exitButton = menu.ExitButton;
         // String id 1 supplies the localized text for the exit button.
-        string exitText = new string(AirlookManager_GetString(AirlookManager_GetInstance(), 1));
-        exitButton.Text = exitText;
+        menu.ExitButton.Text = new string(AirlookManager_GetString(AirlookManager_GetInstance(), 1));
     }
 
     internal static unsafe void ApplicationMenuImp_SetupMinimal(ApplicationMenuImp* self)
@@ -90,8 +86,7 @@ internal unsafe partial class Module1
             document.LastAccessTime = File.GetLastAccessTime(fullName);
             // The Id comes from the current count, so the first document is "ID_RecentFile_0";
             // after Clear the numbering starts again at 0.
-            int count = recentDocuments.Count;
-            document.Id = string.Concat("ID_RecentFile_", count.ToString());
+            document.Id = "ID_RecentFile_" + recentDocuments.Count;
             recentDocuments.Add(document);
         }
     }

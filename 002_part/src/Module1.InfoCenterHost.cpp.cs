@@ -14,11 +14,10 @@ internal partial class Module1
 
     internal static unsafe void InfoCenterHost_Release()
     {
-        InfoCenterHost* host = s_infoCenterHost;
         if (s_infoCenterHost != null)
         {
             InfoCenterHost_Dtor(s_infoCenterHost);
-            delete(host);
+            delete(s_infoCenterHost);
         }
         s_infoCenterHost = null;
     }
@@ -133,17 +132,14 @@ internal partial class Module1
 
     internal static unsafe void InfoCenterImp_Dtor(InfoCenterImp* self)
     {
-        InfoToolbar infoToolbar = ComponentManager.InfoCenterToolBar;
         // Removal relies on delegate equality with the static ButtonClickedEvent method, so a new
         // delegate instance still unsubscribes it.
-        EventHandler<InfoToolbarItemClickedEventArgs> handler = new EventHandler<InfoToolbarItemClickedEventArgs>(ButtonClickedEvent);
-        infoToolbar.InfoToolbarButtonClicked -= handler;
+        ComponentManager.InfoCenterToolBar.InfoToolbarButtonClicked -= ButtonClickedEvent;
     }
 
     internal static unsafe HWND__* InfoCenterImp_GetHwnd(InfoCenterImp* self)
     {
-        IntPtr handle = ComponentManager.InfoCenterToolBarHost.Handle;
-        return (HWND__*)handle.ToPointer();
+        return (HWND__*)ComponentManager.InfoCenterToolBarHost.Handle.ToPointer();
     }
 
     internal static unsafe void InfoCenterImp_SetItemVisible(InfoCenterImp* self, int index, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool visible)

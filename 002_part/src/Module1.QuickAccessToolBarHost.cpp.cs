@@ -230,11 +230,9 @@ internal partial class Module1
         ComponentManager.QuickAccessToolBar.DefaultCommands = (QuickAccessStandardCommands)0;
         RibbonButton optionsButton = new RibbonButton();
         // String id 0 is used for both the text and the description of the options button.
-        char* optionsText = AirlookManager_GetString(AirlookManager_GetInstance(), 0);
-        optionsButton.Text = new string(optionsText);
+        optionsButton.Text = new string(AirlookManager_GetString(AirlookManager_GetInstance(), 0));
         optionsButton.Id = "ID_Options";
-        char* optionsDescription = AirlookManager_GetString(AirlookManager_GetInstance(), 0);
-        optionsButton.Description = new string(optionsDescription);
+        optionsButton.Description = new string(AirlookManager_GetString(AirlookManager_GetInstance(), 0));
         BitmapImage optionsImage = new BitmapImage();
         optionsImage.BeginInit();
         optionsImage.UriSource = new Uri("pack://application:,,,/AirLookResources;component/QAT/UJM_Options_16.ico", UriKind.RelativeOrAbsolute);
@@ -289,7 +287,7 @@ internal partial class Module1
         char* folder = AirlookManager_GetDataFolder(AirlookManager_GetInstance());
         string fileName = GCRootString_Get((GCRootString*)self);
         // The path is the data folder plus a backslash plus the stored file name.
-        string path = string.Concat(string.Concat(new string(folder), "\\"), fileName);
+        string path = new string(folder) + "\\" + fileName;
         if (File.Exists(path))
         {
             StreamReader reader = new StreamReader(path);
@@ -311,7 +309,7 @@ internal partial class Module1
     {
         char* folder = AirlookManager_GetDataFolder(AirlookManager_GetInstance());
         string fileName = GCRootString_Get((GCRootString*)self);
-        string path = string.Concat(string.Concat(new string(folder), "\\"), fileName);
+        string path = new string(folder) + "\\" + fileName;
         string state = ComponentManager.SaveState();
         // StreamWriter creates or overwrites the file at the path.
         StreamWriter writer = new StreamWriter(path);

@@ -435,8 +435,7 @@ internal partial class Module1
 
     internal static unsafe HWND__* RibbonBarImp_GetHwnd(RibbonBarImp* self)
     {
-        IntPtr handle = GCRootHwndSource_Get((GCRootHwndSource*)self).Handle;
-        return (HWND__*)handle.ToPointer();
+        return (HWND__*)GCRootHwndSource_Get((GCRootHwndSource*)self).Handle.ToPointer();
     }
 
     internal static unsafe void RibbonBar_InitializeDpi()

@@ -283,8 +283,7 @@ internal unsafe partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool __scrt_is_safe_for_managed_code()
     {
-        uint reason = __scrt_native_dllmain_reason;
-        switch (reason)
+        switch (__scrt_native_dllmain_reason)
         {
             case 0:
             case 1:
@@ -492,7 +491,7 @@ internal unsafe partial class Module1
             {
                 LanguageSupport_Cleanup(self, null);
             }
-            ThrowModuleLoadException(GCRootString_Get((GCRootString*)self), (Exception)null);
+            ThrowModuleLoadException(GCRootString_Get((GCRootString*)self), null);
         }
     }
 

@@ -73,13 +73,10 @@ internal partial class Module1
 
     internal static unsafe void ToolTipHost_Release()
     {
-        // The pointer is kept in a local before the destructor runs so the same block is freed,
-        // and the singleton is then nulled.
-        ToolTipHost* host = s_toolTipHost;
         if (s_toolTipHost != null)
         {
             ToolTipHost_Dtor(s_toolTipHost);
-            delete(host);
+            delete(s_toolTipHost);
         }
         s_toolTipHost = null;
     }
@@ -133,12 +130,10 @@ internal partial class Module1
     internal static unsafe void ToolTipImp_Show(ToolTipImp* self, char* pszXamlFile, char* pszKey)
     {
         Autodesk.Internal.Windows.ToolTip toolTip = GCRootToolTip_Get((GCRootToolTip*)self);
-        string key = new string(pszKey);
         // The XAML file path must be an absolute URI string, otherwise the Uri constructor throws.
-        UriKey content = new UriKey(new Uri(new string(pszXamlFile)), key);
-        toolTip.ContentSource = content;
-        GCRootToolTip_Get((GCRootToolTip*)self).IsHelpEnabled = true;
-        GCRootToolTip_Get((GCRootToolTip*)self).Show();
+        toolTip.ContentSource = new UriKey(new Uri(new string(pszXamlFile)), new string(pszKey));
+        toolTip.IsHelpEnabled = true;
+        toolTip.Show();
     }
 
     internal static unsafe void ToolTipImp_Close(ToolTipImp* self, [MarshalAs(UnmanagedType.U1)] bool bImmediately)

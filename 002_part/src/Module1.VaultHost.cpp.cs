@@ -29,11 +29,10 @@ internal partial class Module1
 
     internal static unsafe void VaultHost_Release()
     {
-        VaultHost* host = s_vaultHost;
         if (s_vaultHost != null)
         {
             VaultHost_Dtor(s_vaultHost);
-            delete(host);
+            delete(s_vaultHost);
         }
         s_vaultHost = null;
     }
@@ -154,8 +153,7 @@ internal partial class Module1
 
     internal static unsafe HWND__* VaultImp_GetHwnd(VaultImp* self)
     {
-        IntPtr handle = Autodesk.Windows.ComponentManager.InfoCenterToolBarHost.Handle;
-        return (HWND__*)handle.ToPointer();
+        return (HWND__*)Autodesk.Windows.ComponentManager.InfoCenterToolBarHost.Handle.ToPointer();
     }
 
     internal static unsafe void VaultImp_AutoLogIn(VaultImp* self)
