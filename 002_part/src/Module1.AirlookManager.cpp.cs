@@ -61,12 +61,12 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void AirlookManager_SetDataFolder(AirlookManager* self, char* folder)
     {
-        CopyToPathBuffer((PathBuffer*)((byte*)self + 2048), folder);
+        CopyToPathBuffer((PathBuffer*)((byte*)self + sizeof(NameBuffer)), folder);
     }
 
     internal static unsafe char* AirlookManager_GetDataFolder(AirlookManager* self)
     {
-        return (char*)((byte*)self + 2048);
+        return (char*)((byte*)self + sizeof(NameBuffer));
     }
 
     /// <summary>
@@ -75,7 +75,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe char* AirlookManager_GetString(AirlookManager* self, int id)
     {
-        NameBuffer* buffer = (NameBuffer*)((byte*)self + 6144);
+        NameBuffer* buffer = (NameBuffer*)((byte*)self + sizeof(NameBuffer) + sizeof(PathBuffer));
         string text = new ResourceManager("AirLook.Strings", typeof(Module1).Assembly).GetString(id.ToString());
         fixed (char* source = text)
         {

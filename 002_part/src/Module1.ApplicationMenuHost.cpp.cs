@@ -19,7 +19,7 @@ internal unsafe partial class Module1
     {
         *(ApplicationMenuImp**)self = null;
         // A one-byte placeholder allocation, since the Imp object keeps no native state.
-        ApplicationMenuImp* memory = (ApplicationMenuImp*)@new(1ul);
+        ApplicationMenuImp* memory = (ApplicationMenuImp*)@new((ulong)sizeof(ApplicationMenuImp));
         // The flag is set on both branches, so the finally frees memory only if the Imp
         // constructor threw.
         bool impConstructed = false;

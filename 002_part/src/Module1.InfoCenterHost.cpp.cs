@@ -26,7 +26,7 @@ internal partial class Module1
     {
         *(InfoCenterImp**)self = null;
         // A one-byte placeholder allocation, since the Imp object keeps no native state.
-        InfoCenterImp* memory = (InfoCenterImp*)@new(1ul);
+        InfoCenterImp* memory = (InfoCenterImp*)@new((ulong)sizeof(InfoCenterImp));
         // The flag is set on both branches, so the finally frees memory only if the Imp
         // constructor threw.
         bool impConstructed = false;

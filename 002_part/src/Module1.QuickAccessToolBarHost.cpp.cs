@@ -63,7 +63,7 @@ internal partial class Module1
     {
         *(QuickAccessToolBarImp**)self = null;
         // Eight bytes hold the Imp's GCRootString handle, which names the saved-state file.
-        QuickAccessToolBarImp* memory = (QuickAccessToolBarImp*)@new(8ul);
+        QuickAccessToolBarImp* memory = (QuickAccessToolBarImp*)@new((ulong)sizeof(QuickAccessToolBarImp));
         // The flag is set on both branches, so the finally frees memory only if the Imp
         // constructor threw.
         bool impConstructed = false;

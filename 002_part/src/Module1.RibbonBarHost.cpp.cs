@@ -26,7 +26,7 @@ internal partial class Module1
     {
         *(RibbonBarImp**)self = null;
         // Sixteen bytes hold the Imp's GCRootHwndSource and GCRootRibbonControl handles.
-        RibbonBarImp* memory = (RibbonBarImp*)@new(16ul);
+        RibbonBarImp* memory = (RibbonBarImp*)@new((ulong)sizeof(RibbonBarImp));
         // The flag is set on both branches, so the finally frees memory only if the Imp
         // constructor threw.
         bool impConstructed = false;
@@ -61,20 +61,20 @@ internal partial class Module1
     internal static unsafe RibbonBarImp* RibbonBarImp_Ctor(RibbonBarImp* self)
     {
         GCRootHwndSource_Alloc((GCRootHwndSource*)self);
-        GCRootRibbonControl_Alloc((GCRootRibbonControl*)((byte*)self + 8));
-        GCRootRibbonControl_Set((GCRootRibbonControl*)((byte*)self + 8), new CFDRibbonControl());
+        GCRootRibbonControl_Alloc((GCRootRibbonControl*)((byte*)self + sizeof(GCRootHwndSource)));
+        GCRootRibbonControl_Set((GCRootRibbonControl*)((byte*)self + sizeof(GCRootHwndSource)), new CFDRibbonControl());
         return self;
     }
 
     internal static unsafe void RibbonBarImp_Dtor(RibbonBarImp* self)
     {
-        GCRootRibbonControl_Free((GCRootRibbonControl*)((byte*)self + 8));
+        GCRootRibbonControl_Free((GCRootRibbonControl*)((byte*)self + sizeof(GCRootHwndSource)));
         GCRootHwndSource_Free((GCRootHwndSource*)self);
     }
 
     internal static unsafe Autodesk.Windows.RibbonControl RibbonBarImp_GetRibbonControl(RibbonBarImp* self)
     {
-        return GCRootRibbonControl_Get((GCRootRibbonControl*)((byte*)self + 8));
+        return GCRootRibbonControl_Get((GCRootRibbonControl*)((byte*)self + sizeof(GCRootHwndSource)));
     }
 
     /// <summary>

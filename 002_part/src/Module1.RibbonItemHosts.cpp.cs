@@ -9,7 +9,7 @@ internal partial class Module1
     {
         *(RibbonItemImp**)self = null;
         // Eight bytes hold the Imp's GCRootRibbonItem handle.
-        RibbonItemImp* memory = (RibbonItemImp*)@new(8ul);
+        RibbonItemImp* memory = (RibbonItemImp*)@new((ulong)sizeof(RibbonItemImp));
         // The flag is set on both branches, so the finally frees memory only if the Imp
         // constructor threw.
         bool impConstructed = false;

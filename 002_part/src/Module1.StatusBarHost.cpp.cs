@@ -4,7 +4,7 @@ internal partial class Module1
     {
         // A one-byte placeholder allocation; the status bar window handle is passed to a
         // constructor that does not store it.
-        StatusBarImp* memory = (StatusBarImp*)@new(1ul);
+        StatusBarImp* memory = (StatusBarImp*)@new((ulong)sizeof(StatusBarImp));
         // The flag is set on both branches, so the finally frees memory only if the Imp
         // constructor threw.
         bool impConstructed = false;

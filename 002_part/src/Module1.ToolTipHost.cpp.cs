@@ -21,7 +21,7 @@ internal partial class Module1
     {
         *(ToolTipImp**)self = null;
         // Eight bytes hold the GCRootToolTip handle.
-        ToolTipImp* memory = (ToolTipImp*)@new(8ul);
+        ToolTipImp* memory = (ToolTipImp*)@new((ulong)sizeof(ToolTipImp));
         // The flag is set on both branches, so the finally frees memory only if the Imp
         // constructor threw.
         bool impConstructed = false;

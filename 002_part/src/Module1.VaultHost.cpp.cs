@@ -64,7 +64,7 @@ internal partial class Module1
     {
         *(VaultImp**)self = null;
         // Eight bytes hold the Imp's GCRootConnection handle.
-        VaultImp* memory = (VaultImp*)@new(8ul);
+        VaultImp* memory = (VaultImp*)@new((ulong)sizeof(VaultImp));
         // The flag is set on both branches, so the finally frees memory only if the Imp
         // constructor threw.
         bool impConstructed = false;
