@@ -30,7 +30,7 @@ internal unsafe partial class Module1
     [DllImport("KERNEL32.dll", EntryPoint = "Sleep", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern void Sleep(uint p0);
+    internal static extern void Sleep(uint dwMilliseconds);
 
     // abort
     [DllImport("ucrtbase.dll", EntryPoint = "abort", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
@@ -42,64 +42,64 @@ internal unsafe partial class Module1
     [DllImport("ucrtbase.dll", EntryPoint = "wcscpy_s", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern int wcscpy_s(char* p0, ulong p1, char* p2);
+    internal static extern int wcscpy_s(char* _Destination, ulong _SizeInWords, char* _Source);
 
     // wcstok_s
     [DllImport("ucrtbase.dll", EntryPoint = "wcstok_s", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern char* wcstok_s(char* p0, char* p1, char** p2);
+    internal static extern char* wcstok_s(char* _String, char* _Delimiter, char** _Context);
 
     // new
     [SuppressUnmanagedCodeSecurity]
-    internal static void* @new(ulong p0)
+    internal static void* @new(ulong size)
     {
-        return Marshal.AllocHGlobal(new IntPtr((long)p0)).ToPointer();
+        return Marshal.AllocHGlobal(new IntPtr((long)size)).ToPointer();
     }
 
     // sized delete
     [SuppressUnmanagedCodeSecurity]
-    internal static void delete_sized(void* p0, ulong p1)
+    internal static void delete_sized(void* block, ulong size)
     {
-        delete(p0);
+        delete(block);
     }
 
     // delete
     [SuppressUnmanagedCodeSecurity]
-    internal static void delete(void* p0)
+    internal static void delete(void* block)
     {
-        Marshal.FreeHGlobal(new IntPtr(p0));
+        Marshal.FreeHGlobal(new IntPtr(block));
     }
 
     // wcsstr
     [DllImport("ucrtbase.dll", EntryPoint = "wcsstr", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern char* wcsstr_native(char* p0, char* p1);
+    internal static extern char* wcsstr_native(char* _String, char* _SubStr);
 
     // RegCreateKeyExW
     [DllImport("ADVAPI32.dll", EntryPoint = "RegCreateKeyExW", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern int RegCreateKeyExW(HKEY__* p0, char* p1, uint p2, char* p3, uint p4, uint p5, _SECURITY_ATTRIBUTES* p6, HKEY__** p7, uint* p8);
+    internal static extern int RegCreateKeyExW(HKEY__* hKey, char* lpSubKey, uint Reserved, char* lpClass, uint dwOptions, uint samDesired, _SECURITY_ATTRIBUTES* lpSecurityAttributes, HKEY__** phkResult, uint* lpdwDisposition);
 
     // RegOpenKeyExW
     [DllImport("ADVAPI32.dll", EntryPoint = "RegOpenKeyExW", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern int RegOpenKeyExW(HKEY__* p0, char* p1, uint p2, uint p3, HKEY__** p4);
+    internal static extern int RegOpenKeyExW(HKEY__* hKey, char* lpSubKey, uint ulOptions, uint samDesired, HKEY__** phkResult);
 
     // ReleaseDC
     [DllImport("USER32.dll", EntryPoint = "ReleaseDC", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern int ReleaseDC(HWND__* p0, HDC__* p1);
+    internal static extern int ReleaseDC(HWND__* hWnd, HDC__* hDC);
 
     // GetDeviceCaps
     [DllImport("GDI32.dll", EntryPoint = "GetDeviceCaps", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern int GetDeviceCaps(HDC__* p0, int p1);
+    internal static extern int GetDeviceCaps(HDC__* hdc, int index);
 
     // GetDesktopWindow
     [DllImport("USER32.dll", EntryPoint = "GetDesktopWindow", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
@@ -111,25 +111,25 @@ internal unsafe partial class Module1
     [DllImport("USER32.dll", EntryPoint = "GetDC", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern HDC__* GetDC(HWND__* p0);
+    internal static extern HDC__* GetDC(HWND__* hWnd);
 
     // GetParent
     [DllImport("USER32.dll", EntryPoint = "GetParent", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern HWND__* GetParent(HWND__* p0);
+    internal static extern HWND__* GetParent(HWND__* hWnd);
 
     // GetClientRect
     [DllImport("USER32.dll", EntryPoint = "GetClientRect", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern int GetClientRect(HWND__* p0, tagRECT* p1);
+    internal static extern int GetClientRect(HWND__* hWnd, tagRECT* lpRect);
 
     // MoveWindow
     [DllImport("USER32.dll", EntryPoint = "MoveWindow", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern int MoveWindow(HWND__* p0, int p1, int p2, int p3, int p4, int p5);
+    internal static extern int MoveWindow(HWND__* hWnd, int X, int Y, int nWidth, int nHeight, int bRepaint);
 
     // __CxxUnregisterExceptionObject
     [DllImport("VCRUNTIME140.dll", EntryPoint = "__CxxUnregisterExceptionObject", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
