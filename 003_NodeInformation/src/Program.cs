@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Hpc.Scheduler;
 using System.Management;
-using System.Linq;
 
 namespace NodeInformation
 {
@@ -17,7 +16,7 @@ namespace NodeInformation
 
             // Arguments run left to right, so "-q" only hides headers for options that come after
             // it.
-            for (int count = 0; count < args.Count(); count++)
+            for (int count = 0; count < args.Length; count++)
             {
                 String sArg = args[count];
                 if (sArg == "-node")
