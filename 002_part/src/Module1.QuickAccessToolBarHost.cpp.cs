@@ -297,7 +297,7 @@ internal partial class Module1
             // missing file leaves the current layout unchanged.
             while (line != null)
             {
-                state = string.Concat(state, line);
+                state += line;
                 line = reader.ReadLine();
             }
             reader.Close();
